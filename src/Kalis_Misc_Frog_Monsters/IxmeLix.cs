@@ -7,7 +7,6 @@ using Jotunn.Utils;
 using System;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Rendering;
 using System.Linq;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using BepInEx;
 using Jotunn.Configs;
-using Jotunn.Extensions;
 using Jotunn.Managers;
  
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using BepInEx;
 using Jotunn.Configs;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Entities;
 
