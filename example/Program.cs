@@ -34,18 +34,54 @@ foreach (var spawner in spawners.WorldSpawners)
 }
 Jotunn.Main.SynchronizeConfiguration();
 
-if (!ObjectDB.instance.GetStatusEffect("SE_BossHeal_S3_KM".GetStableHashCode()))
+GameObject bossPrefab = PrefabManager.Instance.GetPrefab("BlackForestBossFrog_FM");
+if (!bossPrefab)
 {
     return;
 }
+StatusEffect Effect(string name) => ObjectDB.instance.GetStatusEffect(name.GetStableHashCode());
+string[] effectNames = ObjectDB.instance.m_StatusEffects.Select(se => se.name).ToArray();
+UnityEngine.Random.InitState(7);
 
-// The game: a healer's effect on a hurt player.
+// The game: the boss and a player, with effects set as a designer would in the asset.
+Humanoid boss = UnityEngine.Object.Instantiate(bossPrefab).GetComponent<Humanoid>();
+boss.m_boss = true;
+boss.m_name = "Uscias";
+boss.SetLevel(3);
+boss.SetMaxHealth(1000f);
+boss.SetHealth(500f);
 Player player = Host.Spawn<Player>("Player", 100f);
-player.SetHealth(40f);
-SE_HoT_KM heal = (SE_HoT_KM)ObjectDB.instance.GetStatusEffect("SE_BossHeal_S3_KM".GetStableHashCode());
+
+SE_DoT_KM poison = (SE_DoT_KM)Effect("SE_ForestFrogBoss_S3_KM");
+poison.m_damagePerTick.m_poison = 10f;
+poison.m_tickDamagePerLevel.m_poison = 10f;
+poison.m_useAttackerLevel = true;
+poison.m_enableLifeDrain = true;
+poison.m_ttl = 10f;
+poison.m_repeatMessage = "Poison burns in your veins";
+poison.m_repeatInterval = 2f;
+player.GetSEMan().AddStatusEffect(poison.NameHash(), true).SetAttacker(boss);
+Host.Run(6f);
+Console.WriteLine($"\nThe boss's poison: player 100 -> {player.GetHealth()}, boss drained 500 -> {boss.GetHealth()}");
+
+SE_HoT_KM heal = (SE_HoT_KM)Effect("SE_BossHeal_S3_KM");
 heal.m_tickInterval = 1f;
 heal.m_healthPerTick = 10f;
 heal.m_ttl = 10f;
+float hurt = player.GetHealth();
 player.GetSEMan().AddStatusEffect(heal.NameHash());
 Host.Run(10f);
-Console.WriteLine($"\nPlayer healed over time: 40 -> {player.GetHealth()}");
+Console.WriteLine($"Heal over time: player {hurt} -> {player.GetHealth()}");
+
+SE_AddRandomEffect_KM curse = ScriptableObject.CreateInstance<SE_AddRandomEffect_KM>();
+curse.name = curse.m_prefabNameOfThisStatusEffect = "SE_FrogCurse_KM";
+curse.m_tickInterval = 2f;
+curse.m_hitChance = 50;
+curse.m_statusEffectList = new[] { Effect("SE_ForestBossFrog_Hurt_FM"), Effect("SE_ForestBossFrog_Heal_FM") };
+curse.m_criticalFailEffect = Effect("SE_MedowsBoss_S1_KM");
+curse.m_criticalSuccessEffect = Effect("SE_MedowsBoss_S2_KM");
+curse.m_removeThisEffectOnCriticalSuccess = true;
+ObjectDB.instance.m_StatusEffects.Add(curse);
+player.GetSEMan().AddStatusEffect(curse.NameHash());
+Host.Run(10f);
+Console.WriteLine($"Random effects on the player: {string.Join(", ", effectNames.Append(curse.name).Where(player.GetSEMan().HaveStatusEffect))}");

@@ -74,22 +74,22 @@ namespace IxmeLix
             if (m_addTimer > m_tickInterval) // Add tick
             {
                 m_addTimer = 0;
-                m_hitRoll = UnityEngine.Random.Range(0, 100);
+                m_hitRoll = UnityEngine.Random.Range(0, 101);
                 if (m_useAsAdditonalEffect && m_hitRoll <= m_additonalEffectChance) // Rolled a critical fail effect
                 {
-                    m_statusEffectHash = m_criticalFailEffect.GetHashCode();
+                    m_statusEffectHash = m_criticalFailEffect.NameHash();
                     m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true, m_itemLevelOfEffect, m_skillLevelOfEffect);
                 }
                 if (m_useAdditionalBossEffect && m_hitRoll <= m_bossEffectChance)
                 {
-                    m_statusEffectHash = m_bossEffect.GetHashCode();
+                    m_statusEffectHash = m_bossEffect.NameHash();
                     m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true, m_itemLevelOfEffect, m_skillLevelOfEffect);
                 }
                 if (m_hitRoll == 0) // Rolled a critical fail
                 {
                     if (m_criticalFailEffect && !m_useAsAdditonalEffect)
                     {
-                        m_statusEffectHash = m_criticalFailEffect.GetHashCode();
+                        m_statusEffectHash = m_criticalFailEffect.NameHash();
                         m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true, m_itemLevelOfEffect, m_skillLevelOfEffect);
                     }
                 }
@@ -97,7 +97,7 @@ namespace IxmeLix
                 {
                     if (m_criticalSuccessEffect)
                     {
-                        m_statusEffectHash = m_criticalSuccessEffect.GetHashCode();
+                        m_statusEffectHash = m_criticalSuccessEffect.NameHash();
                         m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true, m_itemLevelOfEffect, m_skillLevelOfEffect);
                     }
                 }
@@ -106,12 +106,13 @@ namespace IxmeLix
                     if (iRandomArrayLength >= 1)
                     {
                         m_changer = UnityEngine.Random.Range(0, iRandomArrayLength);
-                        m_statusEffectHash = m_statusEffectList[m_changer].GetHashCode();
+                        m_statusEffectHash = m_statusEffectList[m_changer].NameHash();
                         m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true, m_itemLevelOfEffect, m_skillLevelOfEffect);
                     }
                 }
-                if (m_removeThisEffectOnCriticalSuccess || m_removeThisEffectOnCriticalFail)
+                if ((m_removeThisEffectOnCriticalSuccess && m_hitRoll == 100) || (m_removeThisEffectOnCriticalFail && m_hitRoll == 0))
                 {
+                    m_character.GetSEMan().RemoveStatusEffect(NameHash());
                     return;
                 }
 
