@@ -85,3 +85,49 @@ ObjectDB.instance.m_StatusEffects.Add(curse);
 player.GetSEMan().AddStatusEffect(curse.NameHash());
 Host.Run(10f);
 Console.WriteLine($"Random effects on the player: {string.Join(", ", effectNames.Append(curse.name).Where(player.GetSEMan().HaveStatusEffect))}");
+
+// The four-stage boss fight, the controller set as a designer would in the asset.
+BossStage_Controller_KM stages = (BossStage_Controller_KM)Effect("SE_BlackForestFrogBoss_StageController_KM");
+stages.m_uniqueID = 4242;
+stages.m_checkHealthInterval = 10f;
+stages.m_ttl = 100f;
+stages.m_firstStatusEffect = Effect("SE_MedowsBoss_S1_KM");
+stages.m_secondStatusEffect = Effect("SE_MedowsBoss_S2_KM");
+stages.m_thirdStatusEffect = Effect("SE_MedowsBoss_S3_KM");
+stages.m_fourthStatusEffect = Effect("SE_MedowsBoss_S4_KM");
+stages.m_stageOneStartMessage = "Uscias calls the swamp";
+stages.m_stageTwoStartMessage = "The air grows heavy";
+stages.m_stageThreeStartMessage = "";
+stages.m_stageFourStartMessage = "Uscias is enraged";
+stages.m_youLostMessage = "Uscias fades into the forest";
+stages.m_enableFirstWave = true;
+stages.m_firstWaveMonster = PrefabManager.Instance.GetPrefab("SwampFrog_FM");
+stages.m_firstWaveMinToSpawn = 2;
+stages.m_firstWaveMaxToSpawn = 4;
+stages.m_firstWaveSpawnRadius = 10f;
+stages.m_firstWaveSnapToTerrain = true;
+stages.m_firstWaveSpawnGroundOffset = 0.5f;
+stages.m_alertSpawnedCreatures = true;
+stages.m_spawnEffect.m_effectPrefabs = new[] { new EffectList.EffectData { m_prefab = PrefabManager.Instance.GetPrefab("VFX_FrogSpitHit_FM") } };
+stages.m_enableSecondBossEffect = true;
+stages.m_secondBossEffect = PrefabManager.Instance.GetPrefab("AoE_BouncingBall_FM");
+stages.m_secondBossEffectRadius = 5f;
+stages.m_secondBossEffectMinAmount = 3;
+stages.m_secondBossEffectMaxAmount = 3;
+stages.m_secondBossEffectMoveTowardBoss = true;
+stages.m_killBossAtEndOfTimer = true;
+stages.m_removeAddsAtEndOfTimer = true;
+ZoneSystem.instance.m_groundHeight = 30f;
+boss.transform.position = new Vector3(100f, 32f, 100f);
+boss.SetHealth(1000f);
+Console.WriteLine($"\nBoss fight: controller on the player refused: {player.GetSEMan().AddStatusEffect(stages.NameHash()) == null}");
+boss.GetSEMan().AddStatusEffect(stages.NameHash());
+foreach (float health in new[] { 750f, 550f, 350f, 150f })
+{
+    boss.SetHealth(health);
+    Host.Run(10.25f);
+    var spawned = UnityEngine.Object.FindObjectsOfType(typeof(BossStage_Object_KM)).Cast<BossStage_Object_KM>();
+    Console.WriteLine($"Boss at {health}: {string.Join(", ", effectNames.Where(boss.GetSEMan().HaveStatusEffect))}; spawned: {string.Join(", ", spawned.Select(s => $"{s.gameObject.name} at {s.transform.position}"))}");
+}
+Host.Run(100f);
+Console.WriteLine($"After the timer: boss {(boss ? "alive" : "gone")}, {UnityEngine.Object.FindObjectsOfType(typeof(BossStage_Object_KM)).Length} spawned left");

@@ -212,7 +212,7 @@ namespace IxmeLix {
                             {
                                 MessageHud.instance.ShowMessage(MessageHud.MessageType.Center, m_stageOneStartMessage);
                             }
-                            m_statusEffectHash = m_firstStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_firstStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
                             iForcePowerFirstEffect = Random.Range(m_firstBossEffectForcePowerMin, m_firstBossEffectForcePowerMax);
 
@@ -314,10 +314,10 @@ namespace IxmeLix {
                             sStatusEffect = m_firstStatusEffect.name.ToString();
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
-                                m_removeStatusEffectHash = m_firstStatusEffect.GetHashCode();
+                                m_removeStatusEffectHash = m_firstStatusEffect.NameHash();
                                 m_character.GetSEMan().RemoveStatusEffect(m_removeStatusEffectHash);
                             }
-                            m_statusEffectHash = m_secondStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_secondStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
                             iForcePowerSecondEffect = Random.Range(m_secondBossEffectForcePowerMin, m_secondBossEffectForcePowerMax);
 
@@ -419,10 +419,10 @@ namespace IxmeLix {
                             sStatusEffect = m_secondStatusEffect.name.ToString();
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
-                                m_removeStatusEffectHash = m_secondStatusEffect.GetHashCode();
+                                m_removeStatusEffectHash = m_secondStatusEffect.NameHash();
                                 m_character.GetSEMan().RemoveStatusEffect(m_removeStatusEffectHash);
                             }
-                            m_statusEffectHash = m_thirdStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_thirdStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
                             iForcePowerThirdEffect = Random.Range(m_thirdBossEffectForcePowerMin, m_thirdBossEffectForcePowerMax);
 
@@ -524,10 +524,10 @@ namespace IxmeLix {
                             sStatusEffect = m_thirdStatusEffect.name.ToString();
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
-                                m_removeStatusEffectHash = m_thirdStatusEffect.GetHashCode();
+                                m_removeStatusEffectHash = m_thirdStatusEffect.NameHash();
                                 m_character.GetSEMan().RemoveStatusEffect(m_removeStatusEffectHash);
                             }
-                            m_statusEffectHash = m_fourthStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_fourthStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
                             iForcePowerFourthEffect = Random.Range(m_fourthBossEffectForcePowerMin, m_fourthBossEffectForcePowerMax);
 
