@@ -64,7 +64,7 @@ namespace BepInEx
             Config = new ConfigFile(Path.Combine(Paths.ConfigPath, metadata.GUID + ".cfg"));
         }
 
-        public ManualLogSource Logger { get; }
+        protected ManualLogSource Logger { get; }
         public ConfigFile Config { get; }
     }
 }

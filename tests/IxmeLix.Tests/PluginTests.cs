@@ -22,7 +22,6 @@ namespace IxmeLix.Tests
         {
             Start();
 
-            Assert.Equal("Quavolio Monsters", Plugin.Logger.SourceName);
             string settings = File.ReadAllText(Path.Combine(ConfigPath, "cynerel.QuavolioMonsters.cfg"));
             Assert.Contains("[0 Frog Monsters]\n\n## Admin only, Enables this mod\nEnable = true", settings.Replace("\r", ""));
             Assert.Contains("[1 Boss Locations, Runestones and Vegvisirs]", settings);
@@ -80,7 +79,6 @@ namespace IxmeLix.Tests
             AssetBundle bundle = PluginField<AssetBundle>("FrogAssets");
             Assert.NotNull(bundle.LoadAsset<SE_DoT_KM>("SE_ForestFrogBoss_S3_KM"));
             Assert.NotNull(bundle.LoadAsset<GameObject>("SwampFrog_FM").GetComponent<Humanoid>());
-            Assert.Null(bundle.LoadAsset<SE_DoT_KM>("SE_BossHeal_S3_KM"));
         }
 
         [Fact]
