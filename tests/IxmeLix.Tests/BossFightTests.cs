@@ -41,6 +41,14 @@ namespace IxmeLix.Tests
             typeof(BossStage_Controller_KM).GetField(name).SetValue(m_controller, value);
         }
 
+        private void FirstWave(string monster, int count)
+        {
+            m_controller.m_enableFirstWave = true;
+            m_controller.m_firstWaveMonster = PrefabManager.Instance.GetPrefab(monster);
+            m_controller.m_firstWaveMinToSpawn = count;
+            m_controller.m_firstWaveMaxToSpawn = count;
+        }
+
         // One health check at the given health.
         private void Check(float health)
         {
@@ -141,10 +149,7 @@ namespace IxmeLix.Tests
         [Fact]
         public void A_wave_of_projectiles_is_owned_by_the_boss()
         {
-            m_controller.m_enableFirstWave = true;
-            m_controller.m_firstWaveMonster = PrefabManager.Instance.GetPrefab("Projectile_FrogSpit_FM");
-            m_controller.m_firstWaveMinToSpawn = 2;
-            m_controller.m_firstWaveMaxToSpawn = 2;
+            FirstWave("Projectile_FrogSpit_FM", 2);
             m_controller.m_firstWaveSpawnGroundOffset = 1f;
             m_boss.GetSEMan().AddStatusEffect(m_controller.NameHash());
 
@@ -212,10 +217,7 @@ namespace IxmeLix.Tests
             m_controller.m_killBossAtEndOfTimer = true;
             m_controller.m_removeAddsAtEndOfTimer = true;
             m_controller.m_youLostMessage = "You lost";
-            m_controller.m_enableFirstWave = true;
-            m_controller.m_firstWaveMonster = PrefabManager.Instance.GetPrefab("SwampFrog_FM");
-            m_controller.m_firstWaveMinToSpawn = 2;
-            m_controller.m_firstWaveMaxToSpawn = 2;
+            FirstWave("SwampFrog_FM", 2);
             BossStage_Object_KM other = new GameObject("Other fight").AddComponent<BossStage_Object_KM>();
             other.m_spawnedUniqueID = 8;
             m_boss.GetSEMan().AddStatusEffect(m_controller.NameHash());
@@ -241,10 +243,7 @@ namespace IxmeLix.Tests
         public void Without_the_end_flags_the_boss_and_its_adds_stay()
         {
             m_controller.m_ttl = 30f;
-            m_controller.m_enableFirstWave = true;
-            m_controller.m_firstWaveMonster = PrefabManager.Instance.GetPrefab("SwampFrog_FM");
-            m_controller.m_firstWaveMinToSpawn = 2;
-            m_controller.m_firstWaveMaxToSpawn = 2;
+            FirstWave("SwampFrog_FM", 2);
             m_boss.GetSEMan().AddStatusEffect(m_controller.NameHash());
             for (int i = 0; i < 4; i++)
             {
