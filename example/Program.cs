@@ -53,16 +53,16 @@ boss.SetHealth(500f);
 Player player = Host.Spawn<Player>("Player", 100f);
 
 SE_DoT_KM poison = (SE_DoT_KM)Effect("SE_ForestFrogBoss_S3_KM");
-poison.m_damagePerTick.m_poison = 10f;
-poison.m_tickDamagePerLevel.m_poison = 10f;
+poison.m_damagePerTick.m_poison = 1f;
+poison.m_tickDamagePerLevel.m_poison = 1f;
 poison.m_useAttackerLevel = true;
 poison.m_enableLifeDrain = true;
 poison.m_ttl = 10f;
 poison.m_repeatMessage = "Poison burns in your veins";
 poison.m_repeatInterval = 2f;
 player.GetSEMan().AddStatusEffect(poison.NameHash(), true).SetAttacker(boss);
-Host.Run(6f);
-Console.WriteLine($"\nThe boss's poison: player 100 -> {player.GetHealth()}, boss drained 500 -> {boss.GetHealth()}");
+Host.Run(11f);
+Console.WriteLine($"\nThe boss's poison: player 100 -> {player.GetHealth():0.##}, boss drained 500 -> {boss.GetHealth()}");
 
 SE_HoT_KM heal = (SE_HoT_KM)Effect("SE_BossHeal_S3_KM");
 heal.m_tickInterval = 1f;
@@ -71,7 +71,7 @@ heal.m_ttl = 10f;
 float hurt = player.GetHealth();
 player.GetSEMan().AddStatusEffect(heal.NameHash());
 Host.Run(10f);
-Console.WriteLine($"Heal over time: player {hurt} -> {player.GetHealth()}");
+Console.WriteLine($"Heal over time: player {hurt:0.##} -> {player.GetHealth()}");
 
 SE_AddRandomEffect_KM curse = ScriptableObject.CreateInstance<SE_AddRandomEffect_KM>();
 curse.name = curse.m_prefabNameOfThisStatusEffect = "SE_FrogCurse_KM";

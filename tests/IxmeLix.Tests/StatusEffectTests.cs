@@ -20,12 +20,12 @@ namespace IxmeLix.Tests
 
         private static StatusEffect Effect(string name) => ObjectDB.instance.GetStatusEffect(name.GetStableHashCode());
 
-        // The boss's poison: 10 poison a tick and 10 more a level.
+        // The boss's poison: 1 poison a tick and 1 more a level.
         private static SE_DoT_KM Poison()
         {
             SE_DoT_KM poison = (SE_DoT_KM)Effect("SE_ForestFrogBoss_S3_KM");
-            poison.m_damagePerTick.m_poison = 10f;
-            poison.m_tickDamagePerLevel.m_poison = 10f;
+            poison.m_damagePerTick.m_poison = 1f;
+            poison.m_tickDamagePerLevel.m_poison = 1f;
             poison.m_enableLifeDrain = true;
             return poison;
         }
@@ -66,24 +66,26 @@ namespace IxmeLix.Tests
 
             m_player.GetSEMan().AddStatusEffect(poison.NameHash(), true).SetAttacker(m_boss);
             Host.Run(1.25f);
-            // (10 + 10 x level 3) x (level 3 x 0.05) a tick; the boss heals 0.25 x 0.25 x its level 3.
-            Assert.Equal(94f, m_player.GetHealth(), 3);
+            // (1 + 1 x level 3) x (1 + level 3 x 0.05) a tick; the boss heals 0.25 x 0.25 x its level 3.
+            Assert.Equal(95.4f, m_player.GetHealth(), 3);
             Assert.Equal(500.1875f, m_boss.GetHealth(), 3);
 
-            // Time counts twice: the effect is over after 5 of its 10 seconds, four ticks in all.
-            Host.Run(10f);
-            Assert.Equal(76f, m_player.GetHealth(), 3);
+            // It lasts its 10 seconds: eight ticks in all, and a message every 2 seconds.
+            Host.Run(8.75f);
+            Assert.True(m_player.GetSEMan().HaveStatusEffect("SE_ForestFrogBoss_S3_KM"));
+            Host.Run(1.25f);
+            Assert.Equal(63.2f, m_player.GetHealth(), 3);
             Assert.False(m_player.GetSEMan().HaveStatusEffect("SE_ForestFrogBoss_S3_KM"));
-            Assert.Equal(new[] { (MessageHud.MessageType.TopLeft, "Poisoned"), (MessageHud.MessageType.TopLeft, "Poisoned") }, MessageHud.instance.m_messages);
+            Assert.Equal(Enumerable.Repeat((MessageHud.MessageType.TopLeft, "Poisoned"), 4), MessageHud.instance.m_messages);
         }
 
         [Fact]
-        public void Poison_without_a_level_does_no_damage()
+        public void Poison_without_a_level_does_its_base_damage()
         {
             m_player.GetSEMan().AddStatusEffect(Poison().NameHash(), true).SetAttacker(m_boss);
             Host.Run(5f);
 
-            Assert.Equal(100f, m_player.GetHealth());
+            Assert.Equal(96f, m_player.GetHealth(), 3);
         }
 
         [Fact]
@@ -97,9 +99,9 @@ namespace IxmeLix.Tests
             m_player.GetSEMan().AddStatusEffect(poison.NameHash(), true).SetAttacker(m_boss);
             Host.Run(1.25f);
 
-            // (10 + 10 x 2) x (2 x 0.05) = 3 damage, half of it healed.
-            Assert.Equal(97f, m_player.GetHealth(), 3);
-            Assert.Equal(501.5f, m_boss.GetHealth(), 3);
+            // (1 + 1 x 2) x (1 + 2 x 0.05) = 3.3 damage, half of it healed.
+            Assert.Equal(96.7f, m_player.GetHealth(), 3);
+            Assert.Equal(501.65f, m_boss.GetHealth(), 3);
         }
 
         [Fact]
@@ -116,7 +118,7 @@ namespace IxmeLix.Tests
 
             // 0.25 x 0.25 x skill 20
             Assert.Equal(51.25f, m_player.GetHealth(), 3);
-            Assert.Equal(497f, m_boss.GetHealth(), 3);
+            Assert.Equal(496.7f, m_boss.GetHealth(), 3);
         }
 
         [Fact]
@@ -185,8 +187,8 @@ namespace IxmeLix.Tests
             RollOnce(random, roll: 50);
             Host.Run(1.25f);
 
-            // Item level 2 x skill level 0.5 multiplies the 10 poison damage by 1.
-            Assert.Equal(90f, m_player.GetHealth(), 3);
+            // Item level 2 x skill level 0.5 multiplies the 1 poison damage by 1.
+            Assert.Equal(99f, m_player.GetHealth(), 3);
         }
     }
 }

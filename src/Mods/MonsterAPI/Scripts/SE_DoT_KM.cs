@@ -71,7 +71,6 @@ namespace IxmeLix
         public override void UpdateStatusEffect(float dt)
         {
             base.UpdateStatusEffect(dt); // Where m_time is checked
-            this.m_time += dt;
             if (this.m_repeatInterval > 0f && !string.IsNullOrEmpty(this.m_repeatMessage))
             {
                 this.m_msgTimerRepeate += dt;
@@ -87,7 +86,7 @@ namespace IxmeLix
                 this.m_timer = 0f;
                 if (!m_useSEManLevelValues) 
                 {
-                    m_damageModifier = m_itemLevel * m_levelDamageModifier;
+                    m_damageModifier = 1f + m_itemLevel * m_levelDamageModifier;
                 }
                 HitData hitData = new HitData();
                 hitData.m_point = this.m_character.GetCenterPoint();
