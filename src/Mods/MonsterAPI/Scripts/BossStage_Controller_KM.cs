@@ -165,7 +165,7 @@ namespace IxmeLix {
 
         public void OnEnable()
         {
-            m_prefabNameOfThisScriptableObject = name.ToString();
+            m_prefabNameOfThisScriptableObject = name;
         }
 
         public override bool CanAdd(Character character)
@@ -194,7 +194,7 @@ namespace IxmeLix {
                 if (m_msgTimerRepeate > m_repeatInterval)
                 {
                     m_msgTimerRepeate = 0f;
-                    m_character.Message(m_repeatMessageType, m_repeatMessage, 0, null);
+                    m_character.Message(m_repeatMessageType, m_repeatMessage);
                 }
             }
             m_addTimer += dt;
@@ -235,12 +235,12 @@ namespace IxmeLix {
                                     _monster.AddComponent(typeof(BossStage_Object_KM));
                                     _monster.GetComponent<BossStage_Object_KM>().m_spawnedUniqueID = m_uniqueID;
                                     Projectile _Projectile = _monster.GetComponent<Projectile>();
-                                    if ((bool)_Projectile)
+                                    if (_Projectile)
                                     {
                                         _Projectile.Setup(m_character, Vector3.zero, -1f, null, null, null);
                                     }
                                     BaseAI _BaseAi = _monster.GetComponent<BaseAI>();
-                                    if ((bool)_BaseAi)
+                                    if (_BaseAi)
                                     {
                                         if (m_alertSpawnedCreatures)
                                         {
@@ -282,7 +282,7 @@ namespace IxmeLix {
                                         }
                                     }
                                     Rigidbody _rigidbody = _effect.GetComponent<Rigidbody>();
-                                    if ((bool)_rigidbody)
+                                    if (_rigidbody)
                                     {
                                         if (m_manuallySetFirstBossEffectVector3)
                                         {
@@ -311,7 +311,7 @@ namespace IxmeLix {
                             {
                                 MessageHud.instance.ShowMessage(MessageHud.MessageType.Center, m_stageTwoStartMessage);
                             }
-                            sStatusEffect = m_firstStatusEffect.name.ToString();
+                            sStatusEffect = m_firstStatusEffect.name;
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
                                 m_removeStatusEffectHash = m_firstStatusEffect.NameHash();
@@ -340,12 +340,12 @@ namespace IxmeLix {
                                     _monster.AddComponent(typeof(BossStage_Object_KM));
                                     _monster.GetComponent<BossStage_Object_KM>().m_spawnedUniqueID = m_uniqueID;
                                     Projectile _Projectile = _monster.GetComponent<Projectile>();
-                                    if ((bool)_Projectile)
+                                    if (_Projectile)
                                     {
                                         _Projectile.Setup(m_character, Vector3.zero, -1f, null, null, null);
                                     }
                                     BaseAI _BaseAi = _monster.GetComponent<BaseAI>();
-                                    if ((bool)_BaseAi)
+                                    if (_BaseAi)
                                     {
                                         if (m_alertSpawnedCreatures)
                                         {
@@ -387,7 +387,7 @@ namespace IxmeLix {
                                         }
                                     }
                                     Rigidbody _rigidbody = _effect.GetComponent<Rigidbody>();
-                                    if ((bool)_rigidbody)
+                                    if (_rigidbody)
                                     {
                                         if (m_manuallySetSecondBossEffectVector3)
                                         {
@@ -416,7 +416,7 @@ namespace IxmeLix {
                             {
                                 MessageHud.instance.ShowMessage(MessageHud.MessageType.Center, m_stageThreeStartMessage);
                             }
-                            sStatusEffect = m_secondStatusEffect.name.ToString();
+                            sStatusEffect = m_secondStatusEffect.name;
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
                                 m_removeStatusEffectHash = m_secondStatusEffect.NameHash();
@@ -445,12 +445,12 @@ namespace IxmeLix {
                                     _monster.AddComponent(typeof(BossStage_Object_KM));
                                     _monster.GetComponent<BossStage_Object_KM>().m_spawnedUniqueID = m_uniqueID;
                                     Projectile _Projectile = _monster.GetComponent<Projectile>();
-                                    if ((bool)_Projectile)
+                                    if (_Projectile)
                                     {
                                         _Projectile.Setup(m_character, Vector3.zero, -1f, null, null, null);
                                     }
                                     BaseAI _BaseAi = _monster.GetComponent<BaseAI>();
-                                    if ((bool)_BaseAi)
+                                    if (_BaseAi)
                                     {
                                         if (m_alertSpawnedCreatures)
                                         {
@@ -492,7 +492,7 @@ namespace IxmeLix {
                                         }
                                     }
                                     Rigidbody _rigidbody = _effect.GetComponent<Rigidbody>();
-                                    if ((bool)_rigidbody)
+                                    if (_rigidbody)
                                     {
                                         if (m_manuallySetThirdBossEffectVector3)
                                         {
@@ -521,7 +521,7 @@ namespace IxmeLix {
                             {
                                 MessageHud.instance.ShowMessage(MessageHud.MessageType.Center, m_stageFourStartMessage);
                             }
-                            sStatusEffect = m_thirdStatusEffect.name.ToString();
+                            sStatusEffect = m_thirdStatusEffect.name;
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
                                 m_removeStatusEffectHash = m_thirdStatusEffect.NameHash();
@@ -550,12 +550,12 @@ namespace IxmeLix {
                                     _monster.AddComponent(typeof(BossStage_Object_KM));
                                     _monster.GetComponent<BossStage_Object_KM>().m_spawnedUniqueID = m_uniqueID;
                                     Projectile _Projectile = _monster.GetComponent<Projectile>();
-                                    if ((bool)_Projectile)
+                                    if (_Projectile)
                                     {
                                         _Projectile.Setup(m_character, Vector3.zero, -1f, null, null, null);
                                     }
                                     BaseAI _BaseAi = _monster.GetComponent<BaseAI>();
-                                    if ((bool)_BaseAi)
+                                    if (_BaseAi)
                                     {
                                         if (m_alertSpawnedCreatures)
                                         {
@@ -597,7 +597,7 @@ namespace IxmeLix {
                                         }
                                     }
                                     Rigidbody _rigidbody = _effect.GetComponent<Rigidbody>();
-                                    if ((bool)_rigidbody)
+                                    if (_rigidbody)
                                     {
                                         if (m_manuallySetFourthBossEffectVector3)
                                         {
@@ -625,7 +625,7 @@ namespace IxmeLix {
                             if (m_killBossAtEndOfTimer)
                             {
                                 Player player = m_character as Player;
-                                if (!(bool)player)
+                                if (!player)
                                 {
                                     Object.Destroy(m_character.gameObject, 60f);
                                     if (m_youLostMessage != "")
@@ -641,7 +641,7 @@ namespace IxmeLix {
                                 {
                                     if (o.m_spawnedUniqueID == m_uniqueID)
                                     {
-                                        if ((bool)ZNetScene.instance)
+                                        if (ZNetScene.instance)
                                         {
                                             Object.Destroy(o.gameObject, 60f);
                                         }

@@ -61,10 +61,10 @@ namespace IxmeLix
         public override void UpdateStatusEffect(float dt)
         {
             base.UpdateStatusEffect(dt); // Where m_time is checked
-            if ((double)this.m_repeatInterval > 0.0 && !string.IsNullOrEmpty(this.m_repeatMessage))
+            if (this.m_repeatInterval > 0f && !string.IsNullOrEmpty(this.m_repeatMessage))
             {
                 this.m_msgTimerRepeate += dt;
-                if ((double)this.m_msgTimerRepeate > (double)this.m_repeatInterval)
+                if (this.m_msgTimerRepeate > this.m_repeatInterval)
                 {
                     this.m_msgTimerRepeate = 0.0f;
                     this.m_character.Message(this.m_repeatMessageType, this.m_repeatMessage);
