@@ -1004,10 +1004,10 @@ namespace IxmeLix
         {
             try
             {
-                GameObject Insect_Meadows = FrogAssets.LoadAsset<GameObject>("Insect_Plains_FM");
-                if (Insect_Meadows)
+                GameObject Insect_Plains = FrogAssets.LoadAsset<GameObject>("Insect_Plains_FM");
+                if (Insect_Plains)
                 {
-                    CustomCreature creature = new CustomCreature(Insect_Meadows, true, new CreatureConfig
+                    CustomCreature creature = new CustomCreature(Insect_Plains, true, new CreatureConfig
                     {
                         DropConfigs = new DropConfig[]
                         {
@@ -1262,13 +1262,13 @@ namespace IxmeLix
                     //Destany Locations
                     {
                         // Get prefab Destany Vegvisir
-                        GameObject BfBossVegvisirDestany = PrefabManager.Instance.GetPrefab("Loc_VegvisirDestany_FM");
+                        GameObject DestanyBossVegvisir = PrefabManager.Instance.GetPrefab("Loc_VegvisirDestany_FM");
 
                         // Create and add a custom location Destany Vegvisir
-                        if (!BfBossVegvisirDestany)
+                        if (!DestanyBossVegvisir)
                         {
-                            GameObject BFBossVegvisirDestany = ZoneManager.Instance.CreateLocationContainer(FrogAssets.LoadAsset<GameObject>("Loc_VegvisirDestany_FM"));
-                            ZoneManager.Instance.AddCustomLocation(new CustomLocation(BFBossVegvisirDestany, true, new LocationConfig
+                            GameObject Loc_DestanyVegvisir = ZoneManager.Instance.CreateLocationContainer(FrogAssets.LoadAsset<GameObject>("Loc_VegvisirDestany_FM"));
+                            ZoneManager.Instance.AddCustomLocation(new CustomLocation(Loc_DestanyVegvisir, true, new LocationConfig
                             {
                                 Biome = Heightmap.Biome.Plains,
                                 Quantity = 25,
@@ -1283,7 +1283,7 @@ namespace IxmeLix
                             if (LoggingEnable.Value)
                             {
                                 // Logging that it was added
-                                Logger.LogMessage($"Added: {BFBossVegvisirDestany.name} to the Location database");
+                                Logger.LogMessage($"Added: {Loc_DestanyVegvisir.name} to the Location database");
                             }
                         }
                         else
@@ -1300,8 +1300,8 @@ namespace IxmeLix
                         // Create and add a custom location Destany Runestone
                         if (!DestanyBossRunestone)
                         {
-                            GameObject BFBossRunestone = ZoneManager.Instance.CreateLocationContainer(FrogAssets.LoadAsset<GameObject>("Loc_RunestoneDestany_FM"));
-                            ZoneManager.Instance.AddCustomLocation(new CustomLocation(BFBossRunestone, true, new LocationConfig
+                            GameObject Loc_DestanyRunestone = ZoneManager.Instance.CreateLocationContainer(FrogAssets.LoadAsset<GameObject>("Loc_RunestoneDestany_FM"));
+                            ZoneManager.Instance.AddCustomLocation(new CustomLocation(Loc_DestanyRunestone, true, new LocationConfig
                             {
                                 Biome = Heightmap.Biome.Plains,
                                 Quantity = 10,
@@ -1316,7 +1316,7 @@ namespace IxmeLix
                             if (LoggingEnable.Value)
                             {
                                 // Logging that it was added
-                                Logger.LogMessage($"Added: {BFBossRunestone.name} to the Location database");
+                                Logger.LogMessage($"Added: {Loc_DestanyRunestone.name} to the Location database");
                             }
                         }
                         else
@@ -1328,16 +1328,16 @@ namespace IxmeLix
                     // Mistlands Boss
                     {
                         // Get prefab
-                        GameObject BfBossLoc = PrefabManager.Instance.GetPrefab("Loc_DestanyBoss_FM");
+                        GameObject DestanyBossLoc = PrefabManager.Instance.GetPrefab("Loc_DestanyBoss_FM");
                         AudioSource Arrow = PrefabManager.Cache.GetPrefab<AudioSource>("sfx_arrow_hit");
                         AudioSource Music = PrefabManager.Cache.GetPrefab<AudioSource>("Music_FulingCamp");
 
                         // Create and add a custom location Destany Boss
-                        if (!BfBossLoc)
+                        if (!DestanyBossLoc)
                         {
-                            GameObject BFBossLoc = ZoneManager.Instance.CreateLocationContainer(FrogAssets.LoadAsset<GameObject>("Loc_DestanyBoss_FM"));
-                            BFBossLoc.GetComponentInChildren<AudioSource>().outputAudioMixerGroup = Music.outputAudioMixerGroup;
-                            ZoneManager.Instance.AddCustomLocation(new CustomLocation(BFBossLoc, true, new LocationConfig
+                            GameObject Loc_DestanyBoss = ZoneManager.Instance.CreateLocationContainer(FrogAssets.LoadAsset<GameObject>("Loc_DestanyBoss_FM"));
+                            Loc_DestanyBoss.GetComponentInChildren<AudioSource>().outputAudioMixerGroup = Music.outputAudioMixerGroup;
+                            ZoneManager.Instance.AddCustomLocation(new CustomLocation(Loc_DestanyBoss, true, new LocationConfig
                             {
                                 Biome = Heightmap.Biome.Mistlands,
                                 Quantity = 3,
@@ -1352,7 +1352,7 @@ namespace IxmeLix
                             if (LoggingEnable.Value)
                             {
                                 // Logging that it was added
-                                Logger.LogMessage($"Added: {BFBossLoc.name} to the Location database");
+                                Logger.LogMessage($"Added: {Loc_DestanyBoss.name} to the Location database");
                             }
                         }
                         else
