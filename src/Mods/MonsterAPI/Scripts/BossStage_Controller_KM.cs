@@ -627,7 +627,7 @@ namespace IxmeLix {
                                 Player player = m_character as Player;
                                 if (!player)
                                 {
-                                    Object.Destroy(m_character.gameObject, 60f);
+                                    Object.Destroy(m_character.gameObject, fEndCounter);
                                     if (m_youLostMessage != "")
                                     {
                                         MessageHud.instance.ShowMessage(MessageHud.MessageType.Center, m_youLostMessage);
@@ -643,7 +643,7 @@ namespace IxmeLix {
                                     {
                                         if (ZNetScene.instance)
                                         {
-                                            Object.Destroy(o.gameObject, 60f);
+                                            Object.Destroy(o.gameObject, fEndCounter);
                                         }
                                     }
                                 }
