@@ -233,7 +233,7 @@ namespace IxmeLix.Tests
             heal.m_healthPerTick = 10f;
 
             player.GetSEMan().AddStatusEffect(heal.NameHash());
-            Host.Run(2.5f);
+            Host.Run(2f);
             Assert.Equal(70f, player.GetHealth());
 
             Host.Run(20f);

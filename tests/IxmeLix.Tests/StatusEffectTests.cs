@@ -49,7 +49,7 @@ namespace IxmeLix.Tests
         {
             Assert.NotNull(m_player.GetSEMan().AddStatusEffect(random.NameHash()));
             UnityEngine.Random.InitState(Enumerable.Range(0, 100000).First(seed => new System.Random(seed).Next(0, 101) == roll));
-            Host.Run(1.25f);
+            Host.Run(1f);
         }
 
         private string[] PlayerEffects() => new[] { "SE_RandomTest_KM", "SE_ForestBossFrog_Hurt_FM", "SE_MedowsBoss_S1_KM", "SE_MedowsBoss_S2_KM", "SE_MedowsBoss_S3_KM" }
@@ -70,11 +70,11 @@ namespace IxmeLix.Tests
             Assert.Equal(95.4f, m_player.GetHealth(), 3);
             Assert.Equal(500.1875f, m_boss.GetHealth(), 3);
 
-            // It lasts its 10 seconds: eight ticks in all, and a message every 2 seconds.
+            // It lasts its 10 seconds: a tick each second, and a message every 2 seconds.
             Host.Run(8.75f);
             Assert.True(m_player.GetSEMan().HaveStatusEffect("SE_ForestFrogBoss_S3_KM"));
             Host.Run(1.25f);
-            Assert.Equal(63.2f, m_player.GetHealth(), 3);
+            Assert.Equal(54f, m_player.GetHealth(), 3);
             Assert.False(m_player.GetSEMan().HaveStatusEffect("SE_ForestFrogBoss_S3_KM"));
             Assert.Equal(Enumerable.Repeat((MessageHud.MessageType.TopLeft, "Poisoned"), 4), MessageHud.instance.m_messages);
         }
@@ -85,7 +85,7 @@ namespace IxmeLix.Tests
             m_player.GetSEMan().AddStatusEffect(Poison().NameHash(), true).SetAttacker(m_boss);
             Host.Run(5f);
 
-            Assert.Equal(96f, m_player.GetHealth(), 3);
+            Assert.Equal(95f, m_player.GetHealth(), 3);
         }
 
         [Fact]

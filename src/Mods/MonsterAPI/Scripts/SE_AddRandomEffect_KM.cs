@@ -71,9 +71,9 @@ namespace IxmeLix
                 }
             }
             m_addTimer += dt;
-            if (m_addTimer > m_tickInterval) // Add tick
+            if (m_addTimer >= m_tickInterval) // Add tick
             {
-                m_addTimer = 0;
+                m_addTimer -= m_tickInterval;
                 m_hitRoll = UnityEngine.Random.Range(0, 101);
                 if (m_useAsAdditonalEffect && m_hitRoll <= m_additonalEffectChance) // Rolled a critical fail effect
                 {

@@ -81,9 +81,9 @@ namespace IxmeLix
                 }
             }
             this.m_timer += dt;
-            if (this.m_timer > m_tickInterval)
+            if (this.m_timer >= m_tickInterval)
             {
-                this.m_timer = 0f;
+                this.m_timer -= m_tickInterval;
                 if (!m_useSEManLevelValues) 
                 {
                     m_damageModifier = 1f + m_itemLevel * m_levelDamageModifier;

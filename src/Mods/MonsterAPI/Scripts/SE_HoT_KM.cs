@@ -15,9 +15,9 @@ namespace IxmeLix
         {
             base.UpdateStatusEffect(dt); // Where m_time is checked
             this.m_timer += dt;
-            if (this.m_timer > m_tickInterval)
+            if (this.m_timer >= m_tickInterval)
             {
-                this.m_timer = 0f;
+                this.m_timer -= m_tickInterval;
                 this.m_character.Heal(m_healthPerTick, true);
             }
         }
