@@ -183,6 +183,7 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Quaternion rotation = Quaternion.identity;
+        public Vector3 forward => rotation * Vector3.forward;
     }
 
     public class Behaviour : Component
@@ -273,6 +274,13 @@ namespace UnityEngine
                 (float)(sy * cx * cz - cy * sx * sz),
                 (float)(cy * cx * sz - sy * sx * cz),
                 (float)(cy * cx * cz + sy * sx * sz));
+        }
+
+        // v + 2w(q x v) + 2q x (q x v)
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            Vector3 t = new Vector3(q.y * v.z - q.z * v.y, q.z * v.x - q.x * v.z, q.x * v.y - q.y * v.x) * 2f;
+            return v + t * q.w + new Vector3(q.y * t.z - q.z * t.y, q.z * t.x - q.x * t.z, q.x * t.y - q.y * t.x);
         }
     }
 

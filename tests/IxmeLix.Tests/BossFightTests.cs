@@ -163,11 +163,11 @@ namespace IxmeLix.Tests
         [Theory]
         [InlineData(1, "manual", false)]
         [InlineData(2, "toward", true)]
-        [InlineData(3, "random", false)]
+        [InlineData(1, "random", false)]
         [InlineData(4, "manual", true)]
         [InlineData(4, "toward", false)]
         [InlineData(4, "random", true)]
-        [InlineData(1, "none", false)]
+        [InlineData(3, "none", false)]
         public void A_stage_throws_its_boss_effects(int stage, string movement, bool killSelf)
         {
             Set("m_enable{Stage}BossEffect", true, stage);
@@ -203,7 +203,7 @@ namespace IxmeLix.Tests
                 {
                     "manual" => new Vector3(0f, 0f, 0.008f),
                     "toward" => (m_boss.transform.position - e.transform.position).normalized * 0.04f,
-                    "random" => new Vector3(0f, 0f, 0.04f),
+                    "random" => e.transform.forward * 0.04f,
                     _ => Vector3.zero
                 };
                 Assert.InRange((e.GetComponent<Rigidbody>().velocity - expected).magnitude, 0f, 1e-6f);

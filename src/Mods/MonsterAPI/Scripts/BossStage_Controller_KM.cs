@@ -295,7 +295,7 @@ namespace IxmeLix {
                                         }
                                         else if (m_firstBossEffectRandomStartMovement)
                                         {
-                                            _rigidbody.AddForce(Vector3.forward * iForcePowerFirstEffect * Time.fixedDeltaTime, ForceMode.Impulse);
+                                            _rigidbody.AddForce(_effect.transform.forward * iForcePowerFirstEffect * Time.fixedDeltaTime, ForceMode.Impulse);
                                         }
                                     }
                                 }
@@ -400,7 +400,7 @@ namespace IxmeLix {
                                         }
                                         else if (m_secondBossEffectRandomStartMovement)
                                         {
-                                            _rigidbody.AddForce(Vector3.forward * iForcePowerSecondEffect * Time.fixedDeltaTime, ForceMode.Impulse);
+                                            _rigidbody.AddForce(_effect.transform.forward * iForcePowerSecondEffect * Time.fixedDeltaTime, ForceMode.Impulse);
                                         }
                                     }
                                 }
@@ -505,7 +505,7 @@ namespace IxmeLix {
                                         }
                                         else if (m_thirdBossEffectRandomStartMovement)
                                         {
-                                            _rigidbody.AddForce(Vector3.forward * iForcePowerThirdEffect * Time.fixedDeltaTime, ForceMode.Impulse);
+                                            _rigidbody.AddForce(_effect.transform.forward * iForcePowerThirdEffect * Time.fixedDeltaTime, ForceMode.Impulse);
                                         }
                                     }
                                 }
@@ -610,7 +610,7 @@ namespace IxmeLix {
                                         }
                                         else if (m_fourthBossEffectRandomStartMovement)
                                         {
-                                            _rigidbody.AddForce(Vector3.forward * iForcePowerFourthEffect * Time.fixedDeltaTime, ForceMode.Impulse);
+                                            _rigidbody.AddForce(_effect.transform.forward * iForcePowerFourthEffect * Time.fixedDeltaTime, ForceMode.Impulse);
                                         }
                                     }
                                 }
