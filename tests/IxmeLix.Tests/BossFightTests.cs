@@ -160,6 +160,26 @@ namespace IxmeLix.Tests
             Assert.Equal(new[] { m_boss.transform.position, m_boss.transform.position }, Spawned().Select(s => s.transform.position with { y = 32f }));
         }
 
+        [Fact]
+        public void A_wave_spawns_from_its_min_to_its_max_count()
+        {
+            FirstWave("SwampFrog_FM", 2);
+            m_controller.m_firstWaveMaxToSpawn = 3;
+            UnityEngine.Random.InitState(1);
+            for (int i = 0; i < 10; i++)
+            {
+                Humanoid boss = UnityEngine.Object.Instantiate(PrefabManager.Instance.GetPrefab("BlackForestBossFrog_FM")).GetComponent<Humanoid>();
+                boss.m_boss = true;
+                boss.SetHealth(0f);
+                boss.GetSEMan().AddStatusEffect(m_controller.NameHash());
+            }
+
+            Host.Run(1.25f);
+
+            // Ten waves of 2 or 3 each, some of both sizes.
+            Assert.InRange(Spawned().Length, 21, 29);
+        }
+
         [Theory]
         [InlineData(1, "manual", false)]
         [InlineData(2, "toward", true)]

@@ -214,12 +214,12 @@ namespace IxmeLix {
                             }
                             m_statusEffectHash = m_firstStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
-                            iForcePowerFirstEffect = Random.Range(m_firstBossEffectForcePowerMin, m_firstBossEffectForcePowerMax);
+                            iForcePowerFirstEffect = Random.Range(m_firstBossEffectForcePowerMin, m_firstBossEffectForcePowerMax + 1);
 
                             // monsters
                             if (m_enableFirstWave)
                             {
-                                int iAmountToSpawn = Random.Range(m_firstWaveMinToSpawn, m_firstWaveMaxToSpawn);
+                                int iAmountToSpawn = Random.Range(m_firstWaveMinToSpawn, m_firstWaveMaxToSpawn + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
                                     Vector3 circle = m_character.transform.position;
@@ -254,7 +254,7 @@ namespace IxmeLix {
                             // boss effect
                             if (m_enableFirstBossEffect)
                             {
-                                int iAmountToSpawn = Random.Range(m_firstBossEffectMinAmount, m_firstBossEffectMaxAmount);
+                                int iAmountToSpawn = Random.Range(m_firstBossEffectMinAmount, m_firstBossEffectMaxAmount + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
 
@@ -319,12 +319,12 @@ namespace IxmeLix {
                             }
                             m_statusEffectHash = m_secondStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
-                            iForcePowerSecondEffect = Random.Range(m_secondBossEffectForcePowerMin, m_secondBossEffectForcePowerMax);
+                            iForcePowerSecondEffect = Random.Range(m_secondBossEffectForcePowerMin, m_secondBossEffectForcePowerMax + 1);
 
                             // monsters
                             if (m_enableSecondWave)
                             {
-                                int iAmountToSpawn = Random.Range(m_secondWaveMinToSpawn, m_secondWaveMaxToSpawn);
+                                int iAmountToSpawn = Random.Range(m_secondWaveMinToSpawn, m_secondWaveMaxToSpawn + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
                                     Vector3 circle = m_character.transform.position;
@@ -359,7 +359,7 @@ namespace IxmeLix {
                             // boss effect
                             if (m_enableSecondBossEffect)
                             {
-                                int iAmountToSpawn = Random.Range(m_secondBossEffectMinAmount, m_secondBossEffectMaxAmount);
+                                int iAmountToSpawn = Random.Range(m_secondBossEffectMinAmount, m_secondBossEffectMaxAmount + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
 
@@ -424,12 +424,12 @@ namespace IxmeLix {
                             }
                             m_statusEffectHash = m_thirdStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
-                            iForcePowerThirdEffect = Random.Range(m_thirdBossEffectForcePowerMin, m_thirdBossEffectForcePowerMax);
+                            iForcePowerThirdEffect = Random.Range(m_thirdBossEffectForcePowerMin, m_thirdBossEffectForcePowerMax + 1);
 
                             // monsters
                             if (m_enableThirdWave)
                             {
-                                int iAmountToSpawn = Random.Range(m_thirdWaveMinToSpawn, m_thirdWaveMaxToSpawn);
+                                int iAmountToSpawn = Random.Range(m_thirdWaveMinToSpawn, m_thirdWaveMaxToSpawn + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
                                     Vector3 circle = m_character.transform.position;
@@ -464,7 +464,7 @@ namespace IxmeLix {
                             // boss effect
                             if (m_enableThirdBossEffect)
                             {
-                                int iAmountToSpawn = Random.Range(m_thirdBossEffectMinAmount, m_thirdBossEffectMaxAmount);
+                                int iAmountToSpawn = Random.Range(m_thirdBossEffectMinAmount, m_thirdBossEffectMaxAmount + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
 
@@ -529,12 +529,12 @@ namespace IxmeLix {
                             }
                             m_statusEffectHash = m_fourthStatusEffect.NameHash();
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
-                            iForcePowerFourthEffect = Random.Range(m_fourthBossEffectForcePowerMin, m_fourthBossEffectForcePowerMax);
+                            iForcePowerFourthEffect = Random.Range(m_fourthBossEffectForcePowerMin, m_fourthBossEffectForcePowerMax + 1);
 
                             // monsters
                             if (m_enableFourthWave)
                             {
-                                int iAmountToSpawn = Random.Range(m_fourthWaveMinToSpawn, m_fourthWaveMaxToSpawn);
+                                int iAmountToSpawn = Random.Range(m_fourthWaveMinToSpawn, m_fourthWaveMaxToSpawn + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
                                     Vector3 circle = m_character.transform.position;
@@ -569,7 +569,7 @@ namespace IxmeLix {
                             // boss effect
                             if (m_enableFourthBossEffect)
                             {
-                                int iAmountToSpawn = Random.Range(m_fourthBossEffectMinAmount, m_fourthBossEffectMaxAmount);
+                                int iAmountToSpawn = Random.Range(m_fourthBossEffectMinAmount, m_fourthBossEffectMaxAmount + 1);
                                 for (int i = 0; i < iAmountToSpawn; i++)
                                 {
 
